@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Xml;
 using CLIWrapperHelper.Properties;
 using SchneiderElectric.Automation.SoMachineBasic.Common.CommonCore.Xml;
@@ -122,14 +123,13 @@ namespace CLIWrapperHelper
 
     public IXmlParamBlock SetField(string field, float value)
     {
-      // Convert.ToString uses the current culture, so the decimal separator of a float follows the
-      // machine settings.
-      return SetField(field, Convert.ToString(value));
+      // Numbers are written in the invariant culture, so the decimal separator is always a point.
+      return SetField(field, Convert.ToString(value, CultureInfo.InvariantCulture));
     }
 
     public IXmlParamBlock SetField(string field, int value)
     {
-      return SetField(field, Convert.ToString(value));
+      return SetField(field, Convert.ToString(value, CultureInfo.InvariantCulture));
     }
 
     public IXmlParamBlock Instanciate(string name)

@@ -32,12 +32,12 @@ namespace CLIWrapperHelper.Tests
     [Fact]
     public void SetFieldReplacesEveryPlaceholderInAttributesAndText()
     {
-      CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+      CultureInfo.CurrentCulture = new CultureInfo("sv-SE");
       var builder = new XmlParamBuilder("<a s=\"$(s)-$(s)\">$(i)<b f=\"$(f)\">$(s)</b></a>", "I", "M");
 
-      builder.root.SetField("s", "x").SetField("i", 42).SetField("f", 1.5f);
+      builder.root.SetField("s", "x").SetField("i", -42).SetField("f", -1.5f);
 
-      Assert.EndsWith("<a s=\"x-x\">42<b f=\"1,5\">x</b></a></EngineWrapper>", builder.xmlText);
+      Assert.EndsWith("<a s=\"x-x\">-42<b f=\"-1.5\">x</b></a></EngineWrapper>", builder.xmlText);
     }
 
     [Fact]
