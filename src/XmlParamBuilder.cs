@@ -26,8 +26,7 @@ namespace CLIWrapperHelper
       if (!xmlSharedDocLoaded)
       {
         xmlSharedDocLoaded = true;
-        string contentStr = Resources.CommonSchema;
-        xmlSharedDoc.LoadXml(contentStr);
+        xmlSharedDoc.LoadXml(Resources.CommonSchema);
       }
 
       // Names are inserted into the XPath unescaped, so a name containing a quote breaks the
@@ -37,10 +36,7 @@ namespace CLIWrapperHelper
 
       if (selectedNode != null)
       {
-        string xmlText = selectedNode.InnerXml;
-        var builder = new XmlParamBuilder(xmlText, ifaceName, methodName);
-
-        return builder;
+        return new XmlParamBuilder(selectedNode.InnerXml, ifaceName, methodName);
       }
 
       // Returns null when the interface, method or parameter is not in the schema.
@@ -151,8 +147,7 @@ namespace CLIWrapperHelper
 
         // The new block scans only the copy, so SetField on it replaces placeholders inside that
         // instance and nowhere else.
-        var block = new XmlParamBlock(paramBuilder, newnode);
-        return block;
+        return new XmlParamBlock(paramBuilder, newnode);
       }
       else
       {
