@@ -173,10 +173,7 @@ namespace CLIWrapperHelper
             ScanAndReplaceFragmentXML((XmlElement)child, field, value);
             break;
           case XmlNodeType.Text:
-            {
-              var child2 = (XmlText)child;
-              child2.Value = child2.Value.Replace(field, value);
-            }
+            child.Value = child.Value.Replace(field, value);
             break;
         }
       }
